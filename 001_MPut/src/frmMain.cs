@@ -828,7 +828,7 @@ namespace MPut
             // A Successful status marks the end of one file, so the overall label moves on. Any
             // other status is a mid-file report and updates only the current-file label, using the
             // bar values set above.
-            if (e.Status == Dart.PowerTCP.Ftp.FtpFileStatus.Successful)
+            if (e.Status == Dart.PowerTCP.Ftp.FtpFileStatus.FinishedTransfer)
             {
                lblCurrentFile.Text = e.FileName + " uploaded";
                addLog(e.FileName + " uploaded.");

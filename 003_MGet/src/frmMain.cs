@@ -1085,7 +1085,7 @@ namespace MGet
         {
             menuProtocolNone.Checked = menuProtocolImplicit.Checked = false;
             menuProtocolExplicit.Checked = true;
-            ftp1.Security = Dart.PowerTCP.Ftp.Security.Explicit;
+            ftp1.Security = Dart.PowerTCP.Ftp.Security.ExplicitTls;
 			txtPort.Text = "21";
 		}
 
@@ -1093,7 +1093,7 @@ namespace MGet
         {
             menuProtocolNone.Checked = menuProtocolExplicit.Checked = false;
             menuProtocolImplicit.Checked = true;
-            ftp1.Security = Dart.PowerTCP.Ftp.Security.Implicit;
+            ftp1.Security = Dart.PowerTCP.Ftp.Security.ImplicitTls;
 			txtPort.Text = "990";
 		}
 
@@ -1342,7 +1342,7 @@ namespace MGet
 			txtWildcard.Text = 
 				DartSampleUtils.GetDartSampleSettingAsObject(APP_NAME, "Wildcard", "~/MGETTest").ToString();
 			txtLocalRoot.Text = 
-				DartSampleUtils.GetDartSampleSettingAsObject(APP_NAME, "LocalRoot", Application.StartupPath + "\\*.*").ToString();
+				DartSampleUtils.GetDartSampleSettingAsObject(APP_NAME, "LocalRoot", Application.StartupPath).ToString();
 
 			menuLogToFile.Checked = 
                 Convert.ToBoolean(DartSampleUtils.GetDartSampleSettingAsObject(APP_NAME, "Log", false));
