@@ -726,15 +726,15 @@ namespace MPut
          if (!checkReplace()) 
             return;
 
-         // Must come before the upload so the server, credentials, port, passive and restart
-         // options come from the current form values.
-         setProperties();
          enableInterface(false);
 
          Text = "PowerTCP MPUT Demo [ Getting Local List ... ]";
 
          try 
          {
+            // Must come before the upload so the server, credentials, port, passive and restart
+            // options come from the current form values.
+            setProperties();
             m_Cancel = false;
             clearLog();
             addLog("Getting local list ...");

@@ -751,14 +751,14 @@ namespace MGet
 			if (!checkLocalRoot())
 				return;
             
-			// setProperties must come before the Get call, because Get reads the server,
-			// credentials, port, passive and restart values from the component.
-			setProperties();
 			enableInterface(false);
 			
 			this.Text = APP_NAME + " [ Connecting ... ]";
 			try 
 			{
+				// setProperties must come before the Get call, because Get reads the server,
+				// credentials, port, passive and restart values from the component.
+				setProperties();
 				// The confirm-cancel flag is reset here so a Cancel in a previous run's Preview
 				// prompt doesn't skip every file of this one.
 				m_Cancel = false;

@@ -43,8 +43,9 @@ namespace Dart.PowerTCP.Ftp
 	}
 
 	/// <summary>
-	/// The certificates of one store. The None store holds none; a location other than CurrentUser
-	/// and LocalMachine, or a store that does not exist, throws.
+	/// The certificates of one store. None names no store, so the location's default one, My, is
+	/// read, and read as empty where it was never made; a location other than CurrentUser and
+	/// LocalMachine, or another store that does not exist, throws.
 	/// </summary>
 	public class CertificateStore : IEnumerable
 	{
@@ -62,10 +63,8 @@ namespace Dart.PowerTCP.Ftp
 			Name = name;
 			if (location != CertificateStoreLocation.CurrentUser && location != CertificateStoreLocation.LocalMachine)
 				throw new NotSupportedException("The store location " + location + " is not available here.");
-			if (name == CertificateStoreName.None)
-				return;
-			X509Store store = new X509Store(name.ToString(), location == CertificateStoreLocation.CurrentUser ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
-			store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
+			X509Store store = new X509Store(name == CertificateStoreName.None ? "My" : name.ToString(), location == CertificateStoreLocation.CurrentUser ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
+			store.Open(name == CertificateStoreName.None ? OpenFlags.ReadOnly : OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
 			foreach (X509Certificate2 x509 in store.Certificates)
 				certificates.Add(new Certificate(x509));
 			store.Close();

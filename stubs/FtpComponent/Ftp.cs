@@ -322,13 +322,15 @@ namespace Dart.PowerTCP.Ftp
 
 		/// <summary>
 		/// Copies source to target, reporting Progress. With MODE Z the data connection carries a
-		/// zlib stream: the two header bytes, deflate data and the Adler-32 of the plain bytes.
+		/// zlib stream: the two header bytes, deflate blocks and the Adler-32 of the plain bytes.
+		/// Uploads send stored blocks, one a buffer, as the local server's inflate truncates
+		/// uploads that expand past about 128 KB; downloads come deflated.
 		/// </summary>
 		private void Copy(Stream source, Stream target, bool put, bool full, long position, long length, string fileName, int current, int total)
 		{
 			Stream data = put ? target : source;
 			if (full && put)
-				target = new DeflateStream(Write(data, 0x78, 0x9C), CompressionMode.Compress, true);
+				Write(data, 0x78, 0x01);
 			else if (full)
 				source = new DeflateStream(Skip(data, 2), CompressionMode.Decompress, true);
 			uint a = 1, b = 0;
@@ -342,6 +344,8 @@ namespace Dart.PowerTCP.Ftp
 				{
 					if (abortTransfer)
 						throw new OperationCanceledException("The transfer was aborted.");
+					if (full && put)
+						Write(target, 0, (byte)read, (byte)(read >> 8), (byte)~read, (byte)(~read >> 8));
 					target.Write(buffer, 0, read);
 					for (int i = 0; i < read; i++)
 					{
@@ -365,9 +369,8 @@ namespace Dart.PowerTCP.Ftp
 				}
 				if (full && put)
 				{
-					target.Dispose();
 					uint adler = (b << 16) | a;
-					Write(data, (byte)(adler >> 24), (byte)(adler >> 16), (byte)(adler >> 8), (byte)adler);
+					Write(data, 1, 0, 0, 0xFF, 0xFF, (byte)(adler >> 24), (byte)(adler >> 16), (byte)(adler >> 8), (byte)adler);
 				}
 			}
 			finally
@@ -563,7 +566,8 @@ namespace Dart.PowerTCP.Ftp
 		}
 
 		/// <summary>
-		/// FluentFTP's log lines: "Command:  " before what is sent, "Response: " before a reply.
+		/// FluentFTP's log lines: "Command:  " before what is sent, "Response: " before each line
+		/// of a reply.
 		/// </summary>
 		private void OnLog(FtpTraceLevel level, string message)
 		{
@@ -572,7 +576,7 @@ namespace Dart.PowerTCP.Ftp
 			e.Segment.Sent = message.StartsWith("Command:  ");
 			if (!e.Segment.Sent && !message.StartsWith("Response: "))
 				return;
-			e.Segment.Text = message.Substring(10).Replace("\r\n", "\n").Replace("\n", "\r\n");
+			e.Segment.Text = message.Substring(10).Replace("\r\n", "\n").Replace("\nResponse: ", "\n").Replace("\n", "\r\n");
 			Raise(Trace, e);
 		}
 
