@@ -33,4 +33,44 @@ public class CertificateTests
 			Assert.Null(dialog.SelectedCertificate);
 		});
 	}
+
+	[Fact]
+	public void StoreNamesAreAddedRemovedAndRefreshKeepsTheSelection()
+	{
+		Ui.Run(() =>
+		{
+			CertificateListForm dialog = new CertificateListForm();
+			dialog.Show();
+			TreeView tree = Ui.Find<TreeView>(dialog, "treeView");
+			TreeNode user = Node(tree.Nodes, "CurrentUser");
+			Assert.Single(user.Nodes);
+			dialog.Menu.MenuItems[0].MenuItems[1].PerformClick();
+			Assert.NotNull(Node(user.Nodes, "My"));
+			tree.SelectedNode = Node(user.Nodes, "My");
+			Assert.Equal("There is 1 certificate available in \"My\"", Ui.Find<Label>(dialog, "lblStatus").Text);
+
+			dialog.Menu.MenuItems[0].MenuItems[3].PerformClick();
+			Assert.Equal("My", tree.SelectedNode.Text);
+			Assert.Equal("CurrentUser", tree.SelectedNode.Parent.Text);
+
+			dialog.Menu.MenuItems[0].MenuItems[1].PerformClick();
+			Assert.Null(Node(Node(tree.Nodes, "CurrentUser").Nodes, "My"));
+			dialog.Close();
+		});
+	}
+
+	[Fact]
+	public void TheConstructorsStoreIsSelectedOnOpen()
+	{
+		Ui.Run(() =>
+		{
+			CertificateListForm dialog = new CertificateListForm(false, true, CertificateStoreLocation.CurrentUser, CertificateStoreName.My);
+			dialog.Show();
+			TreeNode selected = Ui.Find<TreeView>(dialog, "treeView").SelectedNode;
+			Assert.Equal("My", selected.Text);
+			Assert.Equal("CurrentUser", selected.Parent.Text);
+			Assert.Equal("Test Client", Ui.Find<ListView>(dialog, "listView").Items[0].Text);
+			dialog.Close();
+		});
+	}
 }

@@ -358,10 +358,18 @@ namespace TransferManager
 			queueTransfer(false);
 		}
 
+		/// <summary>
+		/// An aborted transfer is no longer the active one, so what it reports afterwards stays
+		/// off the labels.
+		/// </summary>
 		private void cmdAbort_Click(object sender, System.EventArgs e)
 		{
 			foreach (ListViewItem item in new System.Collections.ArrayList(lvwTransfer.SelectedItems))
+			{
 				((Transfer)item.Tag).Cleanup(true);
+				((Transfer)item.Tag).Active = false;
+			}
+			ClearStats();
 		}
 
 		/// <summary>

@@ -174,7 +174,7 @@ namespace Dart.PowerTCP.Ftp
 		public void Abort()
 		{
 			abortTransfer = true;
-			Drop();
+			Drop(true);
 		}
 
 		/// <summary>
@@ -484,20 +484,28 @@ namespace Dart.PowerTCP.Ftp
 		}
 
 		/// <summary>
-		/// Forgets the connection, without a word to the server, and tells so when it was open.
+		/// Forgets the connection and tells so when it was open. Later closes it on another
+		/// thread, as a transfer running on it may be waiting for this one.
 		/// </summary>
-		private void Drop()
+		private void Drop(bool later = false)
 		{
 			FtpClient c = Interlocked.Exchange(ref client, null);
 			if (c == null)
 				return;
-			try
+			WaitCallback close = delegate
 			{
-				c.Dispose();
-			}
-			catch
-			{
-			}
+				try
+				{
+					c.Dispose();
+				}
+				catch
+				{
+				}
+			};
+			if (later)
+				ThreadPool.QueueUserWorkItem(close);
+			else
+				close(null);
 			Raise(ConnectedChanged, EventArgs.Empty);
 		}
 
