@@ -46,12 +46,7 @@ public class MGetTests
 
 	static Ui.Answers Get(frmMain form, Func<Form, bool> onDialog, Action onMessage, params DialogResult[] answers)
 	{
-		using (Ui.Answers shown = new Ui.Answers(onDialog, answers))
-		{
-			shown.OnMessage = onMessage;
-			form.cmdGet.PerformClick();
-			return shown;
-		}
+		return Ui.Press(form.cmdGet, onDialog, onMessage, answers);
 	}
 
 	static string Server(string remote, string file)
@@ -59,13 +54,6 @@ public class MGetTests
 		return Path.Combine(Ui.ServerHome, remote, file);
 	}
 
-	static MenuItem Menu(Form form, params int[] path)
-	{
-		Menu menu = form.Menu;
-		foreach (int i in path)
-			menu = menu.MenuItems[i];
-		return (MenuItem)menu;
-	}
 
 	[Fact]
 	public void StartRestoresWhatClosingSaved()
@@ -81,16 +69,16 @@ public class MGetTests
 			form.txtPass.Text = "secret";
 			Assert.True(form.cmdGet.Enabled);
 			form.txtLocalRoot.Text = "/tmp/g1";
-			Menu(form, 1, 0, 1).PerformClick();
-			Menu(form, 1, 1, 1).PerformClick();
-			Menu(form, 0, 0).PerformClick();
+			Ui.Menu(form, 1, 0, 1).PerformClick();
+			Ui.Menu(form, 1, 1, 1).PerformClick();
+			Ui.Menu(form, 0, 0).PerformClick();
 
 			form = new frmMain();
 			form.Show();
 			Assert.Equal("secret", form.txtPass.Text);
 			Assert.Equal("/tmp/g1", form.txtLocalRoot.Text);
-			Assert.True(Menu(form, 1, 0, 1).Checked);
-			Assert.True(Menu(form, 1, 1, 1).Checked);
+			Assert.True(Ui.Menu(form, 1, 0, 1).Checked);
+			Assert.True(Ui.Menu(form, 1, 1, 1).Checked);
 			Assert.True(form.cmdGet.Enabled);
 			form.Close();
 		});
@@ -232,14 +220,14 @@ public class MGetTests
 		Ui.Run(() =>
 		{
 			frmMain form = Open(remote, local);
-			Menu(form, 1, 4).PerformClick();
-			Menu(form, 1, 0, 2).PerformClick();
+			Ui.Menu(form, 1, 4).PerformClick();
+			Ui.Menu(form, 1, 0, 2).PerformClick();
 			form.txtWildcard.Text = "~/" + remote + "/a.bin";
 			Get(form);
 			Assert.Contains("---> MODE Z", File.ReadAllText(log));
 			Assert.Equal(File.ReadAllBytes(Server(remote, "a.bin")), File.ReadAllBytes(Path.Combine(local, "a.bin")));
 
-			Menu(form, 1, 0, 1).PerformClick();
+			Ui.Menu(form, 1, 0, 1).PerformClick();
 			form.txtWildcard.Text = "~/" + remote + "/z.gz";
 			Get(form, DialogResult.Yes);
 			Assert.Equal("ABC", File.ReadAllText(Path.Combine(local, "z.gz")));
@@ -255,14 +243,14 @@ public class MGetTests
 		{
 			frmMain form = Open(remote, local);
 			using (new Ui.Answers(Dialogs.PickTestClient))
-				Menu(form, 1, 3, 0).PerformClick();
-			Menu(form, 1, 1, 1).PerformClick();
+				Ui.Menu(form, 1, 3, 0).PerformClick();
+			Ui.Menu(form, 1, 1, 1).PerformClick();
 			Ui.Answers answers = Get(form, DialogResult.Yes);
 			Assert.Contains("CA was not trusted", answers.Shown[0]);
 			Assert.Contains("Successfully retrieved 2 files.", form.txtLog.Text);
 
-			Menu(form, 1, 2, 0).PerformClick();
-			Menu(form, 1, 1, 2).PerformClick();
+			Ui.Menu(form, 1, 2, 0).PerformClick();
+			Ui.Menu(form, 1, 1, 2).PerformClick();
 			Directory.Delete(local, true);
 			answers = Get(form);
 			Assert.Empty(answers.Shown);
@@ -278,11 +266,11 @@ public class MGetTests
 		Ui.Run(() =>
 		{
 			frmMain form = Open(remote, local);
-			Menu(form, 1, 1, 2).PerformClick();
-			Menu(form, 1, 2, 0).PerformClick();
+			Ui.Menu(form, 1, 1, 2).PerformClick();
+			Ui.Menu(form, 1, 2, 0).PerformClick();
 			Ui.Answers answers = Get(form, Dialogs.PickTestClient, null, DialogResult.OK);
 			Assert.Contains("requesting a client certificate", answers.Shown[0]);
-			Assert.Contains("[Test CA]", Menu(form, 1, 3).Text);
+			Assert.Contains("[Test CA]", Ui.Menu(form, 1, 3).Text);
 			Assert.Contains("Successfully retrieved 2 files.", form.txtLog.Text);
 			Assert.Contains("Client: CN = Test Client", Dialogs.ServerLog());
 			form.Close();
@@ -298,7 +286,7 @@ public class MGetTests
 		Ui.Run(() =>
 		{
 			frmMain form = Open(remote, local);
-			Menu(form, 1, 4).PerformClick();
+			Ui.Menu(form, 1, 4).PerformClick();
 			Get(form);
 			string text = File.ReadAllText(log);
 			Assert.Contains("---> PASS ********", text);
@@ -316,7 +304,7 @@ public class MGetTests
 			frmMain form = Ui.Start<frmMain>(APP);
 			string title = null;
 			using (new Ui.Answers(f => { title = f.Text; Ui.Click(f, "cmdOK"); return true; }))
-				Menu(form, 2, 0).PerformClick();
+				Ui.Menu(form, 2, 0).PerformClick();
 			Assert.Equal("About " + APP, title);
 			form.Close();
 		});

@@ -43,12 +43,7 @@ public class MPutTests
 
 	static Ui.Answers Put(MPut.frmMain form, Func<Form, bool> onDialog, Action onMessage, params DialogResult[] more)
 	{
-		using (Ui.Answers answers = new Ui.Answers(onDialog, new[] { DialogResult.Yes }.Concat(more).ToArray()))
-		{
-			answers.OnMessage = onMessage;
-			form.cmdPut.PerformClick();
-			return answers;
-		}
+		return Ui.Press(form.cmdPut, onDialog, onMessage, new[] { DialogResult.Yes }.Concat(more).ToArray());
 	}
 
 	static string Remote(string remote, string file = "")
@@ -56,13 +51,6 @@ public class MPutTests
 		return Path.Combine(Ui.ServerHome, remote, file);
 	}
 
-	static MenuItem Menu(Form form, params int[] path)
-	{
-		Menu menu = form.Menu;
-		foreach (int i in path)
-			menu = menu.MenuItems[i];
-		return (MenuItem)menu;
-	}
 
 	[Fact]
 	public void StartRestoresWhatClosingSaved()
@@ -75,9 +63,9 @@ public class MPutTests
 			Assert.False(form.cmdPut.Enabled);
 			form.txtPass.Text = "secret";
 			form.chkRecursive.Checked = true;
-			Menu(form, 1, 0, 2).PerformClick();
-			Menu(form, 1, 1, 2).PerformClick();
-			Menu(form, 0, 0).PerformClick();
+			Ui.Menu(form, 1, 0, 2).PerformClick();
+			Ui.Menu(form, 1, 1, 2).PerformClick();
+			Ui.Menu(form, 0, 0).PerformClick();
 			Assert.True(form.IsDisposed);
 
 			form = new MPut.frmMain();
@@ -85,8 +73,8 @@ public class MPutTests
 			Assert.Equal("secret", form.txtPass.Text);
 			Assert.Equal("~/p1", form.txtRemoteRoot.Text);
 			Assert.True(form.chkRecursive.Checked);
-			Assert.True(Menu(form, 1, 0, 2).Checked);
-			Assert.True(Menu(form, 1, 1, 2).Checked);
+			Assert.True(Ui.Menu(form, 1, 0, 2).Checked);
+			Assert.True(Ui.Menu(form, 1, 1, 2).Checked);
 			Assert.Equal("990", form.txtPort.Text);
 			Assert.True(form.cmdPut.Enabled);
 			form.Close();
@@ -225,13 +213,13 @@ public class MPutTests
 		{
 			MPut.frmMain form = Open(folder, remote);
 			form.txtWildcard.Text = folder + "\\b*";
-			Menu(form, 1, 4).PerformClick();
-			Menu(form, 1, 0, 2).PerformClick();
+			Ui.Menu(form, 1, 4).PerformClick();
+			Ui.Menu(form, 1, 0, 2).PerformClick();
 			Put(form);
 			Assert.Contains("---> MODE Z", File.ReadAllText(log));
 			Assert.Equal("hello b0", File.ReadAllText(Remote(remote, "b0.txt")));
 
-			Menu(form, 1, 0, 1).PerformClick();
+			Ui.Menu(form, 1, 0, 1).PerformClick();
 			Assert.False(form.chkRestart.Enabled);
 			Put(form);
 			Assert.Contains("Successfully stored 1 files.", form.txtLog.Text);
@@ -249,8 +237,8 @@ public class MPutTests
 		{
 			MPut.frmMain form = Open(folder, remote);
 			using (new Ui.Answers(Dialogs.PickTestClient))
-				Menu(form, 1, 3, 0).PerformClick();
-			Menu(form, 1, 1, 1).PerformClick();
+				Ui.Menu(form, 1, 3, 0).PerformClick();
+			Ui.Menu(form, 1, 1, 1).PerformClick();
 			Ui.Answers answers = Put(form, DialogResult.Yes);
 			Assert.Equal(2, answers.Shown.Count);
 			Assert.Contains("CA was not trusted", answers.Shown[1]);
@@ -258,7 +246,7 @@ public class MPutTests
 			Assert.Contains("Successfully stored 2 files.", form.txtLog.Text);
 
 			// With the CA ignored, a name that is not the certificate's is reported, and No ends it.
-			Menu(form, 1, 2, 0).PerformClick();
+			Ui.Menu(form, 1, 2, 0).PerformClick();
 			form.txtHost.Text = "localhost";
 			answers = Put(form, DialogResult.No);
 			Assert.Contains("name was invalid", answers.Shown[1]);
@@ -267,7 +255,7 @@ public class MPutTests
 
 			// Implicit TLS on its own port, nothing to report.
 			form.txtHost.Text = "127.0.0.1";
-			Menu(form, 1, 1, 2).PerformClick();
+			Ui.Menu(form, 1, 1, 2).PerformClick();
 			Assert.Equal("990", form.txtPort.Text);
 			File.Delete(Remote(remote, "b0.txt"));
 			answers = Put(form);
@@ -285,17 +273,17 @@ public class MPutTests
 		Ui.Run(() =>
 		{
 			MPut.frmMain form = Open(folder, remote);
-			Menu(form, 1, 1, 1).PerformClick();
-			Menu(form, 1, 2, 0).PerformClick();
+			Ui.Menu(form, 1, 1, 1).PerformClick();
+			Ui.Menu(form, 1, 2, 0).PerformClick();
 			Ui.Answers answers = Put(form, Dialogs.PickTestClient, null, DialogResult.OK);
 			Assert.Contains("requesting a client certificate", answers.Shown[1]);
-			Assert.Contains("[Test CA]", Menu(form, 1, 3).Text);
+			Assert.Contains("[Test CA]", Ui.Menu(form, 1, 3).Text);
 			Assert.Contains("Successfully stored 2 files.", form.txtLog.Text);
 			Assert.Contains("Client: CN = Test Client", Dialogs.ServerLog());
 
-			Menu(form, 1, 3, 1).PerformClick();
-			Assert.Equal("&Client Certificate", Menu(form, 1, 3).Text);
-			Assert.False(Menu(form, 1, 3, 1).Enabled);
+			Ui.Menu(form, 1, 3, 1).PerformClick();
+			Assert.Equal("&Client Certificate", Ui.Menu(form, 1, 3).Text);
+			Assert.False(Ui.Menu(form, 1, 3, 1).Enabled);
 			form.Close();
 		});
 	}
@@ -309,7 +297,7 @@ public class MPutTests
 		Ui.Run(() =>
 		{
 			MPut.frmMain form = Open(folder, remote);
-			Menu(form, 1, 4).PerformClick();
+			Ui.Menu(form, 1, 4).PerformClick();
 			Put(form);
 			string text = File.ReadAllText(log);
 			Assert.Contains("---> USER test", text);
@@ -328,7 +316,7 @@ public class MPutTests
 			MPut.frmMain form = Open("/tmp", "p10");
 			string title = null;
 			using (new Ui.Answers(f => { title = f.Text; Ui.Click(f, "cmdOK"); return true; }))
-				Menu(form, 2, 0).PerformClick();
+				Ui.Menu(form, 2, 0).PerformClick();
 			Assert.Equal("About " + APP, title);
 			form.Close();
 		});

@@ -61,6 +61,26 @@ static class Ui
 		Find<Button>(form, name).PerformClick();
 	}
 
+	/// <summary>The menu item at path in the form's main menu.</summary>
+	public static MenuItem Menu(Form form, params int[] path)
+	{
+		Menu menu = form.Menu;
+		foreach (int i in path)
+			menu = menu.MenuItems[i];
+		return (MenuItem)menu;
+	}
+
+	/// <summary>Clicks button while the message boxes and other dialogs it opens are answered.</summary>
+	public static Answers Press(Button button, Func<Form, bool> onDialog, Action onMessage, params DialogResult[] answers)
+	{
+		using (Answers shown = new Answers(onDialog, answers))
+		{
+			shown.OnMessage = onMessage;
+			button.PerformClick();
+			return shown;
+		}
+	}
+
 	/// <summary>Pumps messages until done holds, for at most the given seconds.</summary>
 	public static bool Wait(Func<bool> done, int seconds = 20)
 	{

@@ -129,12 +129,13 @@ namespace Dart.PowerTCP.Ftp
 			return RunBlocking(delegate
 			{
 				Connect();
+				string root = Resolve(remoteFolder).TrimEnd('/');
 				List<string[]> work = new List<string[]>();
-				foreach (KeyValuePair<string, long> file in List(Resolve(remoteFolder).TrimEnd('/'), recursive))
+				foreach (KeyValuePair<string, long> file in List(root, recursive))
 				{
 					string local = Path.Combine(localRoot, file.Key.Replace('/', Path.DirectorySeparatorChar));
 					if (Matches(file.Key, mask) && !(synchronize && File.Exists(local) && new FileInfo(local).Length == file.Value))
-						work.Add(new string[] { local, Resolve(remoteFolder).TrimEnd('/') + "/" + file.Key });
+						work.Add(new string[] { local, root + "/" + file.Key });
 				}
 				return TransferAll(work, false);
 			});
@@ -207,7 +208,6 @@ namespace Dart.PowerTCP.Ftp
 
 		private FtpFile[] TransferAll(List<string[]> work, bool put)
 		{
-			abortTransfer = false;
 			FtpFile[] results = new FtpFile[work.Count];
 			for (int i = 0; i < work.Count; i++)
 			{
@@ -608,6 +608,7 @@ namespace Dart.PowerTCP.Ftp
 				}
 			});
 			thread.IsBackground = true;
+			abortTransfer = false;
 			caller = Thread.CurrentThread;
 			thread.Start();
 			while (!thread.Join(10))
