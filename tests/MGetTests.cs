@@ -180,16 +180,25 @@ public class MGetTests
 	}
 
 	[Fact]
-	public void AbortStopsTheGet()
+	public void AbortStopsTheFileInFlight()
 	{
-		string remote = MakeRemote(2), local = NewLocal();
+		string remote = MakeRemote(), local = NewLocal();
+		using (FileStream big = File.Create(Server(remote, "big.bin")))
+			big.SetLength(200L << 20);
 		Ui.Run(() =>
 		{
 			frmMain form = Open(remote, local);
-			Ui.Find<CheckBox>(form, "chkConfirm").Checked = true;
-			Get(form, null, () => { if (form.cmdAbort.Enabled) form.cmdAbort.PerformClick(); }, DialogResult.Yes);
+			form.txtWildcard.Text = "~/" + remote + "/big.bin";
+			using (Timer abort = new Timer())
+			{
+				abort.Interval = 20;
+				abort.Tick += delegate { if (form.cmdAbort.Enabled && form.ProgressCurrent.Value > 0) form.cmdAbort.PerformClick(); };
+				abort.Start();
+				Get(form);
+			}
 			Assert.Contains("Transfer was aborted while retrieving", form.txtLog.Text);
-			Assert.Contains("Transfer aborted. 3 were skipped.", form.txtLog.Text);
+			Assert.Contains("Transfer aborted. 1 were skipped.", form.txtLog.Text);
+			Assert.True(new FileInfo(Path.Combine(local, "big.bin")).Length < 200L << 20);
 			form.Close();
 		});
 	}
