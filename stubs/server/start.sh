@@ -22,7 +22,7 @@ if [ ! -f ca.crt ]; then
   openssl pkcs12 -export -in client.crt -inkey client.key -name "Test Client" -passout pass:test \
     -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1 -out client.pfx
 fi
-certmgr -list -c My | grep -q "CN=Test Client" ||
+certmgr -list -c My | grep "CN=Test Client" > /dev/null ||
   { certmgr -importKey -c -p test My client.pfx && certmgr -add -c My client.crt; } >/dev/null
 sed "s|@DIR@|$DIR|g" "$HERE/proftpd.conf" > proftpd.conf
 proftpd -n -c "$DIR/proftpd.conf" > proftpd.out 2>&1 &
