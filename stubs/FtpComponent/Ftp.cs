@@ -345,13 +345,15 @@ namespace Dart.PowerTCP.Ftp
 					if (abortTransfer)
 						throw new OperationCanceledException("The transfer was aborted.");
 					if (full && put)
-						Write(target, 0, (byte)read, (byte)(read >> 8), (byte)~read, (byte)(~read >> 8));
-					target.Write(buffer, 0, read);
-					for (int i = 0; i < read; i++)
 					{
-						a = (a + buffer[i]) % 65521;
-						b = (b + a) % 65521;
+						Write(target, 0, (byte)read, (byte)(read >> 8), (byte)~read, (byte)(~read >> 8));
+						for (int i = 0; i < read; i++)
+						{
+							a = (a + buffer[i]) % 65521;
+							b = (b + a) % 65521;
+						}
 					}
+					target.Write(buffer, 0, read);
 					moved += read;
 					position += read;
 					if ((DateTime.Now - shown).TotalMilliseconds >= 50 || position >= length)
