@@ -71,6 +71,7 @@ public class MGetTests
 			form.txtLocalRoot.Text = "/tmp/g1";
 			Ui.Menu(form, 1, 0, 1).PerformClick();
 			Ui.Menu(form, 1, 1, 1).PerformClick();
+			form.txtPort.Text = "2121";
 			Ui.Menu(form, 0, 0).PerformClick();
 
 			form = new frmMain();
@@ -79,6 +80,7 @@ public class MGetTests
 			Assert.Equal("/tmp/g1", form.txtLocalRoot.Text);
 			Assert.True(Ui.Menu(form, 1, 0, 1).Checked);
 			Assert.True(Ui.Menu(form, 1, 1, 1).Checked);
+			Assert.Equal("2121", form.txtPort.Text);
 			Assert.True(form.cmdGet.Enabled);
 			form.Close();
 		});

@@ -65,6 +65,7 @@ public class MPutTests
 			form.chkRecursive.Checked = true;
 			Ui.Menu(form, 1, 0, 2).PerformClick();
 			Ui.Menu(form, 1, 1, 2).PerformClick();
+			form.txtPort.Text = "2990";
 			Ui.Menu(form, 0, 0).PerformClick();
 			Assert.True(form.IsDisposed);
 
@@ -75,7 +76,7 @@ public class MPutTests
 			Assert.True(form.chkRecursive.Checked);
 			Assert.True(Ui.Menu(form, 1, 0, 2).Checked);
 			Assert.True(Ui.Menu(form, 1, 1, 2).Checked);
-			Assert.Equal("990", form.txtPort.Text);
+			Assert.Equal("2990", form.txtPort.Text);
 			Assert.True(form.cmdPut.Enabled);
 			form.Close();
 		});

@@ -1298,17 +1298,16 @@ namespace MPut
          txtHost.Text = DartSampleUtils.GetDartSampleSettingAsObject (APP_NAME, "Host", "").ToString ();
          txtUser.Text = DartSampleUtils.GetDartSampleSettingAsObject (APP_NAME, "User", "").ToString ();
          txtPass.Text = DartSampleUtils.GetDartSampleSettingAsObject (APP_NAME, "Pass", "").ToString ();
-         txtPort.Text = DartSampleUtils.GetDartSampleSettingAsObject (APP_NAME, "Port", "21").ToString ();
          txtWildcard.Text = DartSampleUtils.GetDartSampleSettingAsObject (APP_NAME, "Wildcard", Application.StartupPath + "\\*.*").ToString ();
          txtRemoteRoot.Text = DartSampleUtils.GetDartSampleSettingAsObject (APP_NAME, "RemoteRoot", "~/MPUTTest").ToString ();
          menuLogToFile.Checked = System.Convert.ToBoolean (DartSampleUtils.GetDartSampleSettingAsObject (APP_NAME, "Log", false));
 
          // MenuItems[1] is Options, and within it [0] is Compression and [1] is Security Protocol.
          // The saved index selects the submenu item, and PerformClick runs its handler so ftp1 is
-         // configured too. The protocol handler also overwrites txtPort with 21 or 990, replacing
-         // the port loaded above.
+         // configured too.
          mainMenu.MenuItems[1].MenuItems[0].MenuItems[System.Convert.ToInt32 (DartSampleUtils.GetDartSampleSettingAsObject (APP_NAME, "Compression", "0"))].PerformClick();
          mainMenu.MenuItems[1].MenuItems[1].MenuItems[System.Convert.ToInt32 (DartSampleUtils.GetDartSampleSettingAsObject (APP_NAME, "Protocol", "0"))].PerformClick();
+         txtPort.Text = DartSampleUtils.GetDartSampleSettingAsObject (APP_NAME, "Port", "21").ToString ();
          chkSynchronize_CheckedChanged(this, null);
       }
 

@@ -1335,10 +1335,6 @@ namespace MGet
                 DartSampleUtils.GetDartSampleSettingAsObject(APP_NAME, "User", "").ToString();
             txtPass.Text = 
                 DartSampleUtils.GetDartSampleSettingAsObject(APP_NAME, "Pass", "").ToString();
-            // The restored port can be replaced by the protocol replay below, because each
-            // protocol handler writes its own default port.
-            txtPort.Text = 
-                DartSampleUtils.GetDartSampleSettingAsObject(APP_NAME, "Port", "21").ToString();
 			txtWildcard.Text = 
 				DartSampleUtils.GetDartSampleSettingAsObject(APP_NAME, "Wildcard", "~/MGETTest").ToString();
 			txtLocalRoot.Text = 
@@ -1352,6 +1348,8 @@ namespace MGet
 			// Restart state and port are applied just as a user click would.
 			mainMenu.MenuItems[1].MenuItems[0].MenuItems[Convert.ToInt32(DartSampleUtils.GetDartSampleSettingAsObject(APP_NAME, "Compression", "0"))].PerformClick();
             mainMenu.MenuItems[1].MenuItems[1].MenuItems[Convert.ToInt32(DartSampleUtils.GetDartSampleSettingAsObject(APP_NAME, "Protocol", "0"))].PerformClick();
+            txtPort.Text = 
+                DartSampleUtils.GetDartSampleSettingAsObject(APP_NAME, "Port", "21").ToString();
 
 			// Hack to trigger CheckedChanged
 			chkSynchronize_CheckedChanged(this, null);
