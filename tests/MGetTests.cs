@@ -49,11 +49,6 @@ public class MGetTests
 		return Ui.Press(form.cmdGet, onDialog, onMessage, answers);
 	}
 
-	static string Server(string remote, string file)
-	{
-		return Path.Combine(Ui.ServerHome, remote, file);
-	}
-
 
 	[Fact]
 	public void StartRestoresWhatClosingSaved()
@@ -97,7 +92,7 @@ public class MGetTests
 			Get(form);
 			Assert.Contains("Successfully retrieved 3 files.", form.txtLog.Text);
 			Assert.Contains("Process complete.", form.txtLog.Text);
-			Assert.Equal(File.ReadAllBytes(Server(remote, "a.bin")), File.ReadAllBytes(Path.Combine(local, "a.bin")));
+			Assert.Equal(File.ReadAllBytes(MPutTests.Remote(remote, "a.bin")), File.ReadAllBytes(Path.Combine(local, "a.bin")));
 			Assert.Equal("hello c", File.ReadAllText(Path.Combine(local, "sub", "c.txt")));
 
 			// The folder exists now: No to the replace prompt leaves it alone.
@@ -185,7 +180,7 @@ public class MGetTests
 	public void AbortStopsTheFileInFlight()
 	{
 		string remote = MakeRemote(), local = NewLocal();
-		using (FileStream big = File.Create(Server(remote, "big.bin")))
+		using (FileStream big = File.Create(MPutTests.Remote(remote, "big.bin")))
 			big.SetLength(200L << 20);
 		Ui.Run(() =>
 		{
@@ -226,7 +221,7 @@ public class MGetTests
 		string remote = MakeRemote(), local = NewLocal();
 		string log = Path.Combine(Application.StartupPath, "StreamPut.log");
 		File.Delete(log);
-		using (GZipStream zip = new GZipStream(File.Create(Server(remote, "z.gz")), CompressionMode.Compress))
+		using (GZipStream zip = new GZipStream(File.Create(MPutTests.Remote(remote, "z.gz")), CompressionMode.Compress))
 			zip.Write(new byte[] { 65, 66, 67 }, 0, 3);
 		Ui.Run(() =>
 		{
@@ -236,7 +231,7 @@ public class MGetTests
 			form.txtWildcard.Text = "~/" + remote + "/a.bin";
 			Get(form);
 			Assert.Contains("---> MODE Z", File.ReadAllText(log));
-			Assert.Equal(File.ReadAllBytes(Server(remote, "a.bin")), File.ReadAllBytes(Path.Combine(local, "a.bin")));
+			Assert.Equal(File.ReadAllBytes(MPutTests.Remote(remote, "a.bin")), File.ReadAllBytes(Path.Combine(local, "a.bin")));
 
 			Ui.Menu(form, 1, 0, 1).PerformClick();
 			form.txtWildcard.Text = "~/" + remote + "/z.gz";

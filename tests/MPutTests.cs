@@ -46,7 +46,7 @@ public class MPutTests
 		return Ui.Press(form.cmdPut, onDialog, onMessage, new[] { DialogResult.Yes }.Concat(more).ToArray());
 	}
 
-	static string Remote(string remote, string file = "")
+	public static string Remote(string remote, string file = "")
 	{
 		return Path.Combine(Ui.ServerHome, remote, file);
 	}
