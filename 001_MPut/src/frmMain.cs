@@ -825,7 +825,7 @@ namespace MPut
                ProgressTotal.Value = Convert.ToInt32(e.CurrentFile);
             }
 
-            // A Successful status marks the end of one file, so the overall label moves on. Any
+            // A FinishedTransfer status marks the end of one file, so the overall label moves on. Any
             // other status is a mid-file report and updates only the current-file label, using the
             // bar values set above.
             if (e.Status == Dart.PowerTCP.Ftp.FtpFileStatus.FinishedTransfer)
