@@ -370,7 +370,10 @@ public class CertificateListForm : System.Windows.Forms.Form
 				AddStores(node);
 			}
 			if (menuOptionsAllLocations.Checked)
+			{
+				RemoveLocations();
 				AddLocations();
+			}
 		}
 		else
 		{
