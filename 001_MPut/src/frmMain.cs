@@ -1006,8 +1006,9 @@ namespace MPut
          int MiddleY = (pbBackground.Height / 2) - (fnt.Height / 2);
       
 
-         e.Graphics.DrawString (APP_NAME, fnt, new SolidBrush (Color.Black), 
+         e.Graphics.DrawString (APP_NAME, fnt, Brushes.Black, 
             10, MiddleY);
+         fnt.Dispose ();
       }
       #endregion
 
@@ -1105,6 +1106,7 @@ namespace MPut
             menuClientCert.Text = "&Client Certificate " + " [" + ftp1.Connection.Certificate.IssuerName + "]";
             menuClientCertRemove.Enabled = true;
          }
+         selector.Dispose();
       }
 
       /// <summary>
@@ -1182,9 +1184,9 @@ namespace MPut
       }
 
       /// <summary>
-      /// Locks or unlocks all input together, with Abort always in the opposite state. Re-enabling
-      /// also resets the labels and bars; disabling sets the current-file bar back to a 0–100
-      /// range.
+      /// Locks or unlocks all input together, with Abort always in the opposite state; Restart
+      /// stays off while Synchronize or Archive excludes it. Re-enabling also resets the labels
+      /// and bars; disabling sets the current-file bar back to a 0–100 range.
       /// </summary>
       private void enableInterface (bool enabled)
       {
@@ -1197,6 +1199,7 @@ namespace MPut
             chkRestart.Enabled =
             chkSynchronize.Enabled = 
             chkConfirm.Enabled = enabled;
+         chkRestart.Enabled = enabled && !chkSynchronize.Checked && !menuArchiveCompression.Checked;
          cmdAbort.Enabled = !enabled;
 
          if (enabled)

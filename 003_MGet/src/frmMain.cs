@@ -1028,7 +1028,8 @@ namespace MGet
 			// Centers the text vertically in the banner. Example: a 60-pixel box and a 22-pixel
 			// font height give yPos 30 - 11 = 19.
 			int yPos = (pbBackground.Height / 2) - (FormFont.Height / 2);
-			e.Graphics.DrawString(APP_NAME, FormFont, new SolidBrush(Color.Black), 10, yPos);
+			e.Graphics.DrawString(APP_NAME, FormFont, Brushes.Black, 10, yPos);
+			FormFont.Dispose();
 		}
 
 		private void menuFileExit_Click(object sender, System.EventArgs e)
@@ -1125,6 +1126,7 @@ namespace MGet
 				menuClientCert.Text = "&Client Certificate  [" + ftp1.Connection.Certificate.IssuerName + "]";
 				menuClientCertRemove.Enabled = true;
 			}
+			certificateList.Dispose();
 		}
 
 		private void menuClientCertRemove_Click(object sender, System.EventArgs e)
@@ -1202,10 +1204,11 @@ namespace MGet
 		private void enableInterface(bool enabled)
 		{
 			// A single chained assignment locks or unlocks every input together, and Abort always
-			// takes the opposite state.
+			// takes the opposite state. Restart stays off while Synchronize or Archive excludes it.
 			cmdGet.Enabled = gbFTPServer.Enabled = txtWildcard.Enabled = txtLocalRoot.Enabled =
 				chkPassive.Enabled = chkRecursive.Enabled = chkRestart.Enabled = chkSynchronize.Enabled = chkConfirm.Enabled
 				= enabled;
+			chkRestart.Enabled = enabled && !chkSynchronize.Checked && !menuArchiveCompression.Checked;
 			cmdAbort.Enabled = !enabled;
 
 			// Reset for next transfer
