@@ -87,7 +87,7 @@ namespace MGet
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.MenuItem menuCompression;
         private System.Windows.Forms.MenuItem menuArchiveCompression;
-        private System.Windows.Forms.MenuItem menuItem1;
+        private System.Windows.Forms.MenuItem menuOptions;
 
 		/// <summary>
 		/// Required designer variable.
@@ -167,7 +167,7 @@ namespace MGet
             this.mainMenu = new System.Windows.Forms.MainMenu();
             this.menuFile = new System.Windows.Forms.MenuItem();
             this.menuFileExit = new System.Windows.Forms.MenuItem();
-            this.menuItem1 = new System.Windows.Forms.MenuItem();
+            this.menuOptions = new System.Windows.Forms.MenuItem();
             this.menuCompression = new System.Windows.Forms.MenuItem();
             this.menuNoCompression = new System.Windows.Forms.MenuItem();
             this.menuArchiveCompression = new System.Windows.Forms.MenuItem();
@@ -439,7 +439,7 @@ namespace MGet
             // 
             this.mainMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.menuFile,
-            this.menuItem1,
+            this.menuOptions,
             this.menuHelp});
             // 
             // menuFile
@@ -455,16 +455,16 @@ namespace MGet
             this.menuFileExit.Text = "E&xit";
             this.menuFileExit.Click += new System.EventHandler(this.menuFileExit_Click);
             // 
-            // menuItem1
+            // menuOptions
             // 
-            this.menuItem1.Index = 1;
-            this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+            this.menuOptions.Index = 1;
+            this.menuOptions.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.menuCompression,
             this.menuProtocol,
             this.menuServerCert,
             this.menuClientCert,
             this.menuLogToFile});
-            this.menuItem1.Text = "&Options";
+            this.menuOptions.Text = "&Options";
             // 
             // menuCompression
             // 

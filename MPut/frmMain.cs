@@ -73,7 +73,7 @@ namespace MPut
       private System.ComponentModel.IContainer components;
       private System.Windows.Forms.MenuItem menuCompression;
       private System.Windows.Forms.MenuItem menuArchiveCompression;
-      private System.Windows.Forms.MenuItem menuItem1;
+      private System.Windows.Forms.MenuItem menuOptions;
       private System.Windows.Forms.Button cmdSelectFiles;
       internal System.Windows.Forms.CheckBox chkRestart;
       private System.Windows.Forms.MenuItem menuNoCompression;
@@ -141,7 +141,7 @@ namespace MPut
       this.mainMenu = new System.Windows.Forms.MainMenu();
       this.menuFile = new System.Windows.Forms.MenuItem();
       this.menuFileExit = new System.Windows.Forms.MenuItem();
-      this.menuItem1 = new System.Windows.Forms.MenuItem();
+      this.menuOptions = new System.Windows.Forms.MenuItem();
       this.menuCompression = new System.Windows.Forms.MenuItem();
       this.menuNoCompression = new System.Windows.Forms.MenuItem();
       this.menuArchiveCompression = new System.Windows.Forms.MenuItem();
@@ -406,7 +406,7 @@ namespace MPut
       // 
       this.mainMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
                                                                                this.menuFile,
-                                                                               this.menuItem1,
+                                                                               this.menuOptions,
                                                                                this.menuHelp});
       // 
       // menuFile
@@ -422,16 +422,16 @@ namespace MPut
       this.menuFileExit.Text = "E&xit";
       this.menuFileExit.Click += new System.EventHandler(this.menuFileExit_Click);
       // 
-      // menuItem1
+      // menuOptions
       // 
-      this.menuItem1.Index = 1;
-      this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+      this.menuOptions.Index = 1;
+      this.menuOptions.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
                                                                                 this.menuCompression,
                                                                                 this.menuProtocol,
                                                                                 this.menuServerCert,
                                                                                 this.menuClientCert,
                                                                                 this.menuLogToFile});
-      this.menuItem1.Text = "&Options";
+      this.menuOptions.Text = "&Options";
       // 
       // menuCompression
       // 
