@@ -136,7 +136,8 @@ namespace TransferManager
 			//Set status and start time
 			m_Status = "Storing ...";
 			m_TransferType = "Store";
-			// Ticks are 100-nanosecond units, which is why the rate code multiplies by 10,000,000.
+			// Ticks are 100-nanosecond units, which is why the rate code multiplies by
+			// TimeSpan.TicksPerSecond.
 			m_Start = DateTime.Now.Ticks;
 			//Update progress
 			updateProgress();
@@ -296,7 +297,7 @@ namespace TransferManager
 			}
 			// Example: 5,000,000 bytes after 2 s (20,000,000 ticks) gives 2,500,000 B/s; with a
 			// size of 10,000,000 the remaining 5,000,000 bytes give 2, shown as "2 Seconds".
-			long bytespersecond = m_Count * 10000000 / currentTime;
+			long bytespersecond = m_Count * TimeSpan.TicksPerSecond / currentTime;
 			if (bytespersecond < 1) {
 				return "";
 			}
@@ -347,16 +348,16 @@ namespace TransferManager
 			long currentTime = DateTime.Now.Ticks - m_Start;
 			if (currentTime > 0) {
 				//Work out bytes per second
-				bytespersecond = m_Count * 10000000 / currentTime;
+				bytespersecond = m_Count * TimeSpan.TicksPerSecond / currentTime;
 			}
 			
 			if (bytespersecond > 0) {
 				// MBps divides by 1024², but the KBps cut-off is 1000 with a divisor of 1024, so
 				// 1010 B/s shows as "1.0 KBps".
 				if (bytespersecond > 1048576) { // 1024^2
-					return Convert.ToDouble(bytespersecond / 1048576d).ToString("0.0") + " MBps";
+					return (bytespersecond / 1048576d).ToString("0.0") + " MBps";
 				} else if (bytespersecond > 1000) {
-					return Convert.ToDouble(bytespersecond / 1024d).ToString("0.0") + " KBps";
+					return (bytespersecond / 1024d).ToString("0.0") + " KBps";
 				} else {
 					return Convert.ToString(bytespersecond) + " Bps";
 				}
