@@ -24,11 +24,6 @@ public class CertificateListForm : System.Windows.Forms.Form
 	private System.Windows.Forms.ListView listView;
 	private System.Windows.Forms.TreeView treeView;
 	private System.Windows.Forms.ImageList imageList;
-	/// <summary>
-	/// Scratch field that every AddStore call overwrites; each node holds its own store in Tag, so
-	/// this field only ever refers to the last store opened.
-	/// </summary>
-	private Dart.PowerTCP.Ftp.CertificateStore store;
 	private System.Windows.Forms.ListView lvwTreeView;
 	private System.Windows.Forms.Label lblStatus;
 	private System.Windows.Forms.Button cmdOK;
@@ -75,11 +70,6 @@ public class CertificateListForm : System.Windows.Forms.Form
 		//
 		// Required for Windows Form Designer support
 		//
-		this.allLocations = false;
-		this.allNames = false;
-		startLocation = "";
-		startName = "";
-		SelectedCertificate = null;
 		InitializeComponent();
 		this.allLocations = allLocations;
 		this.allNames = allNames;
@@ -439,7 +429,7 @@ public class CertificateListForm : System.Windows.Forms.Form
 	{
 		try
 		{
-			store = new CertificateStore(location, name);
+			CertificateStore store = new CertificateStore(location, name);
 			// Empty named stores are skipped, but None is always kept so that its location still
 			// gets a node.
 			if (store.Count > 0 || name == CertificateStoreName.None)
