@@ -842,7 +842,7 @@ namespace MGet
                 }
 			
                 //After the current file has been downloaded, don't continue to update
-                //the prbProgress control since the Length = 0 - causing an exception
+                //the progress bars since the Length = 0 - causing an exception
                 if (e.Status == Dart.PowerTCP.Ftp.FtpFileStatus.FinishedTransfer)
                 {
                     lblCurrentFile.Text = e.FileName + " downloaded";
