@@ -1,6 +1,6 @@
 /*
- * CertificateListForm, the dialog both programs open (C1-C3 in shared/NOTES.md), on the current
- * user's stores, where stubs/server/start.sh put the test client certificate.
+ * CertificateListForm, the dialog both programs open, on the current user's stores, where
+ * stubs/server/start.sh put the test client certificate.
  */
 using System;
 using System.Linq;

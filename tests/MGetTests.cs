@@ -1,5 +1,5 @@
 /*
- * MGet's jobs, driven through its window as a user drives it (G1-G10 in shared/NOTES.md).
+ * MGet's jobs, driven through its window as a user drives it.
  */
 extern alias MGetProgram;
 using System;
@@ -63,7 +63,7 @@ public class MGetTests
 			Assert.False(form.cmdGet.Enabled);
 			form.txtPass.Text = "secret";
 			Assert.True(form.cmdGet.Enabled);
-			form.txtLocalRoot.Text = "/tmp/g1";
+			form.txtLocalRoot.Text = "/tmp/saved";
 			Ui.Menu(form, 1, 0, 1).PerformClick();
 			Ui.Menu(form, 1, 1, 1).PerformClick();
 			form.txtPort.Text = "2121";
@@ -72,7 +72,7 @@ public class MGetTests
 			form = new frmMain();
 			form.Show();
 			Assert.Equal("secret", form.txtPass.Text);
-			Assert.Equal("/tmp/g1", form.txtLocalRoot.Text);
+			Assert.Equal("/tmp/saved", form.txtLocalRoot.Text);
 			Assert.True(Ui.Menu(form, 1, 0, 1).Checked);
 			Assert.True(Ui.Menu(form, 1, 1, 1).Checked);
 			Assert.Equal("2121", form.txtPort.Text);
@@ -203,11 +203,11 @@ public class MGetTests
 	[Fact]
 	public void SelectDirTakesTheChosenFolder()
 	{
-		string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "g5-" + Guid.NewGuid().ToString("N"));
+		string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "select-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		Ui.Run(() =>
 		{
-			frmMain form = Open("g5", "/tmp");
+			frmMain form = Open("select", "/tmp");
 			using (new Ui.Answers(Dialogs.ChooseFolder(folder)))
 				Ui.Click(form, "cmdSelectDir");
 			Assert.Equal(folder, form.txtLocalRoot.Text);

@@ -1,5 +1,5 @@
 /*
- * MPut's jobs, driven through its window as a user drives it (P1-P10 in shared/NOTES.md).
+ * MPut's jobs, driven through its window as a user drives it.
  */
 using System;
 using System.IO;
@@ -57,7 +57,7 @@ public class MPutTests
 	{
 		Ui.Run(() =>
 		{
-			MPut.frmMain form = Open("/tmp", "p1");
+			MPut.frmMain form = Open("/tmp", "saved");
 			Assert.True(form.cmdPut.Enabled);
 			form.txtPass.Text = "";
 			Assert.False(form.cmdPut.Enabled);
@@ -72,7 +72,7 @@ public class MPutTests
 			form = new MPut.frmMain();
 			form.Show();
 			Assert.Equal("secret", form.txtPass.Text);
-			Assert.Equal("~/p1", form.txtRemoteRoot.Text);
+			Assert.Equal("~/saved", form.txtRemoteRoot.Text);
 			Assert.True(form.chkRecursive.Checked);
 			Assert.True(Ui.Menu(form, 1, 0, 2).Checked);
 			Assert.True(Ui.Menu(form, 1, 1, 2).Checked);
@@ -85,7 +85,7 @@ public class MPutTests
 	[Fact]
 	public void PutUploadsTheFolderRecursively()
 	{
-		string folder = MakeFolder(), remote = "p2-" + Guid.NewGuid().ToString("N");
+		string folder = MakeFolder(), remote = "put-" + Guid.NewGuid().ToString("N");
 		Ui.Run(() =>
 		{
 			MPut.frmMain form = Open(folder, remote);
@@ -102,7 +102,7 @@ public class MPutTests
 	[Fact]
 	public void PutWithoutRecursiveLeavesSubfoldersAndWorksActive()
 	{
-		string folder = MakeFolder(), remote = "p2a-" + Guid.NewGuid().ToString("N");
+		string folder = MakeFolder(), remote = "put-flat-" + Guid.NewGuid().ToString("N");
 		Ui.Run(() =>
 		{
 			MPut.frmMain form = Open(folder, remote);
@@ -117,7 +117,7 @@ public class MPutTests
 	[Fact]
 	public void SynchronizeSendsOnlyChangedFilesAndRestartResumes()
 	{
-		string folder = MakeFolder(), remote = "p2s-" + Guid.NewGuid().ToString("N");
+		string folder = MakeFolder(), remote = "sync-" + Guid.NewGuid().ToString("N");
 		Ui.Run(() =>
 		{
 			MPut.frmMain form = Open(folder, remote);
@@ -159,7 +159,7 @@ public class MPutTests
 	[Fact]
 	public void ConfirmAsksForEachFile()
 	{
-		string folder = MakeFolder(3), remote = "p3-" + Guid.NewGuid().ToString("N");
+		string folder = MakeFolder(3), remote = "confirm-" + Guid.NewGuid().ToString("N");
 		Ui.Run(() =>
 		{
 			MPut.frmMain form = Open(folder, remote);
@@ -176,7 +176,7 @@ public class MPutTests
 	[Fact]
 	public void AbortStopsThePut()
 	{
-		string folder = MakeFolder(2), remote = "p4-" + Guid.NewGuid().ToString("N");
+		string folder = MakeFolder(2), remote = "abort-" + Guid.NewGuid().ToString("N");
 		Ui.Run(() =>
 		{
 			MPut.frmMain form = Open(folder, remote);
@@ -192,11 +192,11 @@ public class MPutTests
 	[Fact]
 	public void SelectFilesTakesTheChosenFolder()
 	{
-		string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "p5-" + Guid.NewGuid().ToString("N"));
+		string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "select-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		Ui.Run(() =>
 		{
-			MPut.frmMain form = Open("/tmp", "p5");
+			MPut.frmMain form = Open("/tmp", "select");
 			using (new Ui.Answers(Dialogs.ChooseFolder(folder)))
 				Ui.Click(form, "cmdSelectFiles");
 			Assert.Equal(folder + "\\*", form.txtWildcard.Text);
@@ -207,7 +207,7 @@ public class MPutTests
 	[Fact]
 	public void CompressionFullAndArchive()
 	{
-		string folder = MakeFolder(), remote = "p6-" + Guid.NewGuid().ToString("N");
+		string folder = MakeFolder(), remote = "compression-" + Guid.NewGuid().ToString("N");
 		string log = Path.Combine(Application.StartupPath, "StreamPut.log");
 		File.Delete(log);
 		Ui.Run(() =>
@@ -233,7 +233,7 @@ public class MPutTests
 	[Fact]
 	public void TlsChecksTheServerCertificate()
 	{
-		string folder = MakeFolder(), remote = "p7-" + Guid.NewGuid().ToString("N");
+		string folder = MakeFolder(), remote = "tls-" + Guid.NewGuid().ToString("N");
 		Ui.Run(() =>
 		{
 			MPut.frmMain form = Open(folder, remote);
@@ -270,7 +270,7 @@ public class MPutTests
 	[Fact]
 	public void ClientCertificateIsPresentedWhenAsked()
 	{
-		string folder = MakeFolder(), remote = "p8-" + Guid.NewGuid().ToString("N");
+		string folder = MakeFolder(), remote = "client-cert-" + Guid.NewGuid().ToString("N");
 		Ui.Run(() =>
 		{
 			MPut.frmMain form = Open(folder, remote);
@@ -292,7 +292,7 @@ public class MPutTests
 	[Fact]
 	public void LogToFileTracesTheSessionWithoutThePassword()
 	{
-		string folder = MakeFolder(), remote = "p9-" + Guid.NewGuid().ToString("N");
+		string folder = MakeFolder(), remote = "trace-" + Guid.NewGuid().ToString("N");
 		string log = Path.Combine(Application.StartupPath, "StreamPut.log");
 		File.Delete(log);
 		Ui.Run(() =>
@@ -314,7 +314,7 @@ public class MPutTests
 	{
 		Ui.Run(() =>
 		{
-			MPut.frmMain form = Open("/tmp", "p10");
+			MPut.frmMain form = Open("/tmp", "about");
 			string title = null;
 			using (new Ui.Answers(f => { title = f.Text; Ui.Click(f, "cmdOK"); return true; }))
 				Ui.Menu(form, 2, 0).PerformClick();

@@ -1,6 +1,6 @@
 /*
- * The Transfer Manager's jobs (T1-T6 in shared/NOTES.md): its window queues Transfers on the local
- * FTP server and follows them in the list, the labels and the bar.
+ * The Transfer Manager's jobs: its window queues Transfers on the local FTP server and follows
+ * them in the list, the labels and the bar.
  */
 using System;
 using System.IO;
